@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class HashInfo
+{
+    public string hash;
+    public long fileSize;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class OpenOnClick : MonoBehaviour
+{
+    public string url;
+
+    void OnClick()
+    {
+        Application.OpenURL(url);
+    }
+}
