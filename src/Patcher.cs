@@ -412,6 +412,7 @@ public class Patcher : MonoBehaviour
                     if (!skipSavingOnError && decompress.Length.CompareTo(data.fileSize) == 0 && SaveNewFile(name, data, decompress))
                         return;
 
+                    var decompressedSize = decompress.Length;
                     MainThreadCaller.Instance.PushAction(() =>
                     {
                         CriticalError(Stages.FileMismatch, () =>
@@ -423,7 +424,7 @@ public class Patcher : MonoBehaviour
                         Debug.LogError("File corrupted is: " + name);
                         if (!skipSavingOnError)
                         {
-                            Debug.LogError("decompressed size: " + decompress.Length);
+                            Debug.LogError("decompressed size: " + decompressedSize);
                             Debug.LogError("expected size: " + data.fileSize);
                         }
                         else

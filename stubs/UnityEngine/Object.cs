@@ -124,10 +124,10 @@ namespace UnityEngine
             public IEnumerator body;
             public object wait;
 
-            // Goes on after null or WaitForEndOfFrame at once (the next frame), after a WWW once it is done.
-            public bool Step()
+            // Goes on after null the next frame, after WaitForEndOfFrame at the end of the frame, after a WWW once it is done.
+            public bool Step(bool endOfFrame)
             {
-                if (wait is WWW www && !www.isDone)
+                if (wait is WWW www && !www.isDone || wait is WaitForEndOfFrame != endOfFrame)
                     return true;
                 try
                 {
@@ -154,7 +154,7 @@ namespace UnityEngine
         public void StartCoroutine(IEnumerator routine)
         {
             var entry = new Routine { body = routine };
-            if (entry.Step())
+            if (entry.Step(false))
                 _routines.Add(entry);
         }
 
@@ -172,7 +172,7 @@ namespace UnityEngine
             }
         }
 
-        // One frame of the player loop: Awake and Start on new behaviours, Update, then the coroutines.
+        // One frame of the player loop: Awake and Start on new behaviours, Update, the coroutines, then those at the end of the frame.
         internal static void Frame()
         {
             var behaviours = All.Where(behaviour => behaviour.gameObject.activeInHierarchy).ToArray();
@@ -184,10 +184,11 @@ namespace UnityEngine
             }
             foreach (var behaviour in behaviours)
                 Call(behaviour, "Update");
-            foreach (var behaviour in All.ToArray())
-                foreach (var routine in behaviour._routines.ToArray())
-                    if (behaviour._routines.Contains(routine) && !routine.Step())
-                        behaviour._routines.Remove(routine);
+            foreach (var endOfFrame in new[] { false, true })
+                foreach (var behaviour in All.ToArray())
+                    foreach (var routine in behaviour._routines.ToArray())
+                        if (behaviour._routines.Contains(routine) && !routine.Step(endOfFrame))
+                            behaviour._routines.Remove(routine);
         }
     }
 }
