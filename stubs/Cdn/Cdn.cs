@@ -55,10 +55,11 @@ XnfIoRzRIkTfzcEqfYwldySlpw==
         var hashlist = new SerializableDictionary<string, HashInfo>();
         foreach (var path in Directory.GetFiles(game, "*", SearchOption.AllDirectories))
             hashlist[Path.GetRelativePath(game, path).Replace('\\', '/')] = new HashInfo { hash = BuildHasher.HashFile(path), fileSize = new FileInfo(path).Length };
-        var list = new MemoryStream();
-        using (var bzip = new BZip2OutputStream(list) { IsStreamOwner = false })
+        var packed = new MemoryStream();
+        using (var bzip = new BZip2OutputStream(packed) { IsStreamOwner = false })
             new BinaryFormatter().Serialize(bzip, hashlist);
-        var signature = Sign(list.ToArray());
+        var list = packed.ToArray();
+        var signature = Sign(list);
         // the launcher asks for a space as '_'
         var names = hashlist.Keys.ToDictionary(key => key.Replace(" ", "_"));
 
@@ -74,7 +75,7 @@ XnfIoRzRIkTfzcEqfYwldySlpw==
                     var context = listener.GetContext();
                     var parts = context.Request.Url.AbsolutePath.Split('/', 4);
                     var body = parts.Length < 4 || parts[2] != "compressedassets" ? Read(Path.Combine(site, context.Request.Url.AbsolutePath.TrimStart('/')))
-                        : parts[3] == "hashlist.hsh" ? list.ToArray()
+                        : parts[3] == "hashlist.hsh" ? list
                         : parts[3] == "hash.sign" ? signature
                         : parts[3].StartsWith("ClientBuild/") && names.TryGetValue(parts[3].Substring(12), out var name) ? Compress(Read(Path.Combine(game, name)))
                         : null;
