@@ -83,15 +83,16 @@ public class Starter : MonoBehaviour
         for (int i = 1; i < array.Length; i++)
         {
             int index = array[i].IndexOf(';');
-            string toConvert = array[i].Substring(0, index);
             try
             {
+                string toConvert = array[i].Substring(0, index);
                 int charCode = Convert.ToInt32(toConvert, 10);
 
                 array[i] = Convert.ToChar(charCode) + array[i].Substring(index + 1);
             }
             catch
             {
+                array[i] = "&#" + array[i];
             }
         }
         return String.Join("", array);

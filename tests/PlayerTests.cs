@@ -181,6 +181,7 @@ public class PlayerTests : IDisposable
         WaitForDialog(Stages.FileMismatch);
         Write(Game, "readme.txt", "new");
         Thread.Sleep(500);
+        Assert.Contains("Error: decompressed size: 36", Output());
         Assert.DoesNotContain("Status: " + Stage.Strings[(int)Stages.AllDone], Output());
         Click("ErrorDialog");
         AssertInstalled();
@@ -191,7 +192,7 @@ public class PlayerTests : IDisposable
     {
         var items = new[] { "News", "Forum", "New Releases", "Coming Soon", "News", "News", "News" }.Select((category, i) =>
             "<item><title><![CDATA[Title&#8217;" + i + "]]></title><category>" + category + "</category><link>http://www.game.example/" + i +
-            "</link><description><![CDATA[Body &#38; " + i + "]]></description></item>");
+            "</link><description><![CDATA[Body &#38; " + i + " &#x2014; &#top]]></description></item>");
         Write(Site, "feed/index.xml", "<rss><channel>" + string.Concat(items) + "</channel></rss>");
         StartPlayer(StartCdn());
 
@@ -199,7 +200,7 @@ public class PlayerTests : IDisposable
         WaitFor("OpenURL http://www.game.example/2", () => Click("NewsEntry(Clone) 2"));
         var shown = new[] { 0, 2, 3, 4, 5 };
         Assert.Equal(shown.Select(i => "Title: Title\u2019" + i), Output().Where(line => line.StartsWith("Title: ")));
-        Assert.Equal(shown.Select(i => "Body: Body & " + i), Output().Where(line => line.StartsWith("Body: ")));
+        Assert.Equal(shown.Select(i => "Body: Body & " + i + " &#x2014; &#top"), Output().Where(line => line.StartsWith("Body: ")));
     }
 
     [Fact]
