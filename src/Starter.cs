@@ -30,12 +30,12 @@ public class Starter : MonoBehaviour
 
     private IEnumerator DownloadCarouselAndCreatePanel()
     {
-        WWW rss = new WWW("http://www.game.example/carousel.xml");
+        WWW carousel = new WWW("http://www.game.example/carousel.xml");
 
-        yield return rss;
-        if (rss.error == null)
+        yield return carousel;
+        if (carousel.error == null)
         {
-            CreateCarousel(rss.text);
+            CreateCarousel(carousel.text);
         }
     }
 
