@@ -257,15 +257,15 @@ public class Patcher : MonoBehaviour
 
                 foreach (var kvs in _hashlist)
                 {
-                    var escapedURl = kvs.Key.Replace("\\", "/").Replace(" ", "_");
-                    ITask CheckServerHead = new CheckServerFileHeader("http://cdn.example/" + _currentBuild + "/compressedassets/ClientBuild/" + escapedURl);
-                    CheckServerHead.onComplete +=
+                    var escapedUrl = kvs.Key.Replace("\\", "/").Replace(" ", "_");
+                    ITask checkServerHead = new CheckServerFileHeader("http://cdn.example/" + _currentBuild + "/compressedassets/ClientBuild/" + escapedUrl);
+                    checkServerHead.onComplete +=
                         success =>
                         {
                             if (success == false)
                                 CriticalError(Stages.FileMismatchOnServer, () => { });
                         };
-                    _validateFilesOnServer.Add(CheckServerHead);
+                    _validateFilesOnServer.Add(checkServerHead);
                 }
 
                 validate.Add(_validateFilesOnServer);
@@ -347,11 +347,11 @@ public class Patcher : MonoBehaviour
     IEnumerator DownloadFile(string name, HashInfo data)
     {
         name = name.Replace("\\", "/");
-        var escapedurl = name.Replace(" ", "_");
+        var escapedUrl = name.Replace(" ", "_");
 
         var before = DateTime.Now;
     
-        var patch = new WWW("http://cdn.example/" + _currentBuild + "/compressedassets/ClientBuild/" + escapedurl);
+        var patch = new WWW("http://cdn.example/" + _currentBuild + "/compressedassets/ClientBuild/" + escapedUrl);
         _downloadingFiles.Add(patch, data);
         yield return patch;
         _downloadBytesPerMSec = data.fileSize / (DateTime.Now - before).TotalMilliseconds;
